@@ -231,6 +231,16 @@ namespace DG.OBSARIX.Data
     }
 
     [Serializable]
+    public class ActorSnapshot
+    {
+        public bool visible;
+        public Vector3 position;
+        public Vector3 scale;
+        public Sprite sprite;
+        public int sortingOrder;
+    }
+
+    [Serializable]
     public class TransformSnapshot
     {
         /// <summary>

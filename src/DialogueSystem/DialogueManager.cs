@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using DeAudio;
+using DG.DeAudio;
 using DG.DeExtensions;
 using DG.OBSARIX.Data;
 using DG.OBSARIX.Enums;
