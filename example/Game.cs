@@ -72,7 +72,7 @@ namespace Example
             dialogueManager.femaleTxtColor = new Color(0.2f, 0.1f, 0.1f);
             dialogueManager.maleTxtColor = new Color(0.1f, 0.1f, 0.2f);
             dialogueManager.balloonPrefab = AddBalloon<Balloon>("Balloon", new Vector2(0, 0), 80);
-            dialogueManager.choicePrefab = AddBalloon<Choice>("Choice", new Vector2(0, -200), 40);
+            dialogueManager.choicePrefab = AddBalloon<Choice>("Choice", new Vector2(40, -200), 40);
 
             Add<TheApp>("TheApp", root.transform);
             Add<AudioManager>("AudioManager", root.transform);

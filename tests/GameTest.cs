@@ -1,3 +1,4 @@
+using System.Linq;
 using DG.OBSARIX;
 using DG.OBSARIX.Enums;
 using DG.Outspoken;
@@ -45,6 +46,18 @@ namespace Tests
                 Game.Command(command);
                 Game.Run(3);
             }
+        }
+
+        /// <summary>From the menu to the last line before the Event node.</summary>
+        protected static void PlayToLastLine()
+        {
+            Play("new", "click", "click", "click", "choice 0", "click", "click", "click");
+        }
+
+        /// <summary>The texts of the balloons shown, newest first.</summary>
+        protected static string[] Texts()
+        {
+            return Game.Balloons().Select(b => b.txt.text).ToArray();
         }
     }
 }
