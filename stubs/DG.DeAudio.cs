@@ -20,13 +20,13 @@ namespace DG.DeAudio
 
     public class DeAudioClipData
     {
-        public DeAudioGroupId groupId;
+        public DeAudioGroupId group;
         public AudioClip clip;
         public float volume = 1;
 
-        public DeAudioClipData(DeAudioGroupId groupId)
+        public DeAudioClipData(DeAudioGroupId group)
         {
-            this.groupId = groupId;
+            this.group = group;
         }
     }
 
