@@ -180,6 +180,7 @@ namespace Tests
             string debug = RunGame(dir, settings.Replace("{ ", "{ \"debugMode\": true, "));
             Assert.Contains("Continue disabled", debug);
             Assert.Contains("balloon: \"The ice sings", debug);
+            Directory.Delete(dir, true);
         }
 
         static string RunGame(string dir, string settings)
