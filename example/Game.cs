@@ -64,9 +64,9 @@ namespace Example
             introScreen = Add<DialogueIntroScreen>("DialogueIntroScreen", canvas.transform);
             introScreen.txtTitle = Add<TextMeshProUGUI>("Title", introScreen);
             introScreen.txtSubtitle = Add<TextMeshProUGUI>("Subtitle", introScreen);
-            Add<UIManager>("UIManager", canvas.transform).activateTheseOnStartup = new[] {
-                mainMenu.gameObject, gameplayMenu.gameObject, introScreen.gameObject
-            };
+            UIManager uiManager = Add<UIManager>("UIManager", canvas.transform);
+            uiManager.activateTheseOnStartup = new[] { mainMenu.gameObject, gameplayMenu.gameObject, introScreen.gameObject };
+            foreach (GameObject screen in uiManager.activateTheseOnStartup) screen.SetActive(false);
 
             dialogueManager = Add<DialogueManager>("DialogueManager", canvas.transform);
             dialogueManager.femaleTxtColor = new Color(0.2f, 0.1f, 0.1f);
