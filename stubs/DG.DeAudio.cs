@@ -41,10 +41,10 @@ namespace DG.DeAudio
 
         public float volume { get { return audioSource.volume; } set { audioSource.volume = value; } }
 
-        public void FadeTo(float to, float duration, bool ignoreTimeScale)
+        public Tweener FadeTo(float to, float duration, bool ignoreTimeScale)
         {
             audioSource.DOKill();
-            audioSource.DOFade(to, duration);
+            return audioSource.DOFade(to, duration);
         }
     }
 
@@ -75,8 +75,7 @@ namespace DG.DeAudio
             foreach (DeAudioSource source in sources) {
                 if (!source.audioSource.isPlaying || source.audioSource.clip != clip) continue;
                 AudioSource audioSource = source.audioSource;
-                audioSource.DOKill();
-                audioSource.DOFade(0, duration).OnComplete(() => {
+                source.FadeTo(0, duration, ignoreTimeScale).OnComplete(() => {
                     audioSource.Stop();
                     audioSource.time = 0;
                 });
