@@ -37,6 +37,7 @@ namespace DG.OBSARIX.DialogueSystem
         DialogueNode _currNode;
         Vector2 _mainBalloonAnchorPos;
         Vector2 _mainChoiceAnchorPos;
+        Vector2 _mainPointerAnchorPos;
         int _lastChoiceIndex;
         int _lastClickFrame;
         float _lastClickTime;
@@ -61,6 +62,7 @@ namespace DG.OBSARIX.DialogueSystem
             // but also its not used directly, so reset it
             _mainBalloonAnchorPos = balloonPrefab.rt.anchoredPosition;
             _mainChoiceAnchorPos = choicePrefab.rt.anchoredPosition;
+            _mainPointerAnchorPos = balloonPrefab.pointer.GetComponent<RectTransform>().anchoredPosition;
 			// The scene's prefab instance is the first pool member and counts toward
 			// totPrecachedBalloons. Its starting anchor is saved as the spot every new balloon
 			// resets to.
@@ -251,7 +253,13 @@ namespace DG.OBSARIX.DialogueSystem
                 break;
             }
             if (bln == null) {
+                // The clone's Awake takes its pointer's place as the shown one, so the in-use
+                // prefab's pointer, hidden or moving, is put back there while it is copied.
+                RectTransform pointerRt = balloonPrefab.pointer.GetComponent<RectTransform>();
+                Vector2 pointerPos = pointerRt.anchoredPosition;
+                pointerRt.anchoredPosition = _mainPointerAnchorPos;
                 GameObject go = Instantiate(balloonPrefab.gameObject);
+                pointerRt.anchoredPosition = pointerPos;
                 go.transform.SetParent(transform, false);
                 bln = go.GetComponent<Balloon>();
                 go.SetActive(true);
