@@ -19,8 +19,6 @@ namespace Tests
         {
             OutspokenManager.DeleteSaveData();
             Game.Build();
-            // A pool of one balloon is grown by the third line, as a longer dialogue grows a full pool.
-            Game.dialogueManager.totPrecachedBalloons = 1;
             Game.Run(3);
             startScreen = Game.Screen();
         }

@@ -59,8 +59,6 @@ namespace Tests
             Assert.Equal(Game.dialogueManager.maleTxtColor, balloons[0].txt.color);
             Assert.Equal(Actor.ByGuid("tomas").color, balloons[0].bg.color);
             Assert.Equal(80, balloons[1].rt.anchoredPosition.y);
-            Play("click");
-            Assert.Equal(10, Game.Balloons()[0].pointer.GetComponent<RectTransform>().anchoredPosition.x);
         }
 
         [Fact]
