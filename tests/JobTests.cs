@@ -123,6 +123,15 @@ namespace Tests
             Assert.Same(TheScene.I.mainMenuSnapshot, TheScene.currSceneSnapshot);
             Assert.True(Game.mainMenu.gameObject.activeSelf);
             Assert.False(Game.introScreen.gameObject.activeSelf);
+            // Leaving the card by Back: a click on the next intro card does not reload the menu
+            PlayToLastLine();
+            Play("click", "back");
+            Game.Run(1);
+            Game.Command("new");
+            Game.Run(1);
+            Assert.True(Game.introScreen.gameObject.activeSelf);
+            Play("click");
+            Assert.Same(TheScene.I.sceneSnapshots[0], TheScene.currSceneSnapshot);
         }
 
         [Fact]

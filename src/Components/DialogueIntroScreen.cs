@@ -65,6 +65,8 @@ namespace DG.OBSARIX.Components
 
         void OnSceneStartupHandler( SceneSnapshot sceneSnapshot )
         {
+            // An Ending card left by Back stops waiting for its click
+            _waitingForMouseClick = false;
             if (_straightEnterAtNextStartup) {
                 _straightEnterAtNextStartup = false;
                 _showTween.Play();
