@@ -182,7 +182,7 @@ namespace Tests
             Directory.CreateDirectory(Path.Combine(dir, "Resources"));
             File.Copy(Path.Combine(AppContext.BaseDirectory, "Resources", "OutspokenData.json"), Path.Combine(dir, "Resources", "OutspokenData.json"));
             string settings = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "-OBSARIXSettings.json"));
-            settings = settings.Replace("{\n", "{ \"introDuration\": 20, \"foodebug_fastIntroScreen\": true, \"foodebug_clearSavedDataOnStartup\": true,\n");
+            settings = settings.Replace("{\n", "{ \"introDuration\": 20, \"debugOption_fastIntroScreen\": true, \"debugOption_clearSavedDataOnStartup\": true,\n");
 
             string normal = RunGame(dir, settings);
             Assert.Contains("intro card", normal.Substring(normal.IndexOf("-- new")));

@@ -34,9 +34,9 @@ namespace DG.OBSARIX.Data
         public DeAudioClipData uiClick = new DeAudioClipData(DeAudioGroupId.UI);
         public DeAudioClipData wind = new DeAudioClipData(DeAudioGroupId.DeAudioGeneral);
         public bool debugMode;
-        public bool foodebug_fastIntroScreen, foodebug_clearSavedDataOnStartup;
+        public bool debugOption_fastIntroScreen, debugOption_clearSavedDataOnStartup;
 
-        public bool debug_fastIntroScreen { get { return debugMode && foodebug_fastIntroScreen; } }
-        public bool debug_clearSavedDataOnStartup { get { return debugMode && foodebug_clearSavedDataOnStartup; } }
+        public bool debug_fastIntroScreen { get { return debugMode && debugOption_fastIntroScreen; } }
+        public bool debug_clearSavedDataOnStartup { get { return debugMode && debugOption_clearSavedDataOnStartup; } }
     }
 }
