@@ -6,7 +6,6 @@ using DG.OBSARIX.Enums;
 using DG.Outspoken;
 using DG.Tweening;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace DG.OBSARIX.DialogueSystem
 {
@@ -187,10 +186,8 @@ namespace DG.OBSARIX.DialogueSystem
             }
             // Show new balloon
             Balloon balloon = SpawnBalloon();
-            Image bgImg = balloon.bg;
-            Color actorColor = actor.color;
-            balloon.pointer.color = actorColor;
-            bgImg.color = actorColor;
+            balloon.pointer.color = actor.color;
+            balloon.bg.color = actor.color;
             balloon.SetText(text, actor.type == ActorType.Female ? femaleTxtColor : maleTxtColor);
             // From makes this a fade in from zero alpha.
             balloon.cg.DOFade(0, 0.9f).From().SetId(Tweens.balloons);
@@ -211,10 +208,8 @@ namespace DG.OBSARIX.DialogueSystem
             for (int i = 0; i < totChoices; ++i) {
                 var choice = SpawnChoice(i);
                 choice.rt.SetAnchoredPosY(yPos - (choicePrefab.defHeight + 6) * i);
-                Image bgImg = choice.bg;
-                Color actorColor = actor.color;
-                choice.pointer.color = actorColor;
-                bgImg.color = actorColor;
+                choice.pointer.color = actor.color;
+                choice.bg.color = actor.color;
                 choice.SetText(node.parsedTexts[i], actor.type == ActorType.Female ? femaleTxtColor : maleTxtColor);
                 Sequence sq = DOTween.Sequence().SetId(Tweens.choices);
                 // Each choice starts 0.1s after the previous one and slides in from 20 units to
